@@ -111,6 +111,10 @@ namespace CADView {
 				return false;
 			}
 			//读取cad数据成功才执行update
+			// UpdateThread posts to this.Handle, so the handle is made here, on the UI thread, first.
+			if (!IsHandleCreated) {
+				CreateHandle();
+			}
 			updateThread = new Thread(new ParameterizedThreadStart(UpdateThread));
 			updateThread.Start(cadfile);
 			return true;
@@ -319,7 +323,7 @@ namespace CADView {
 		/// Setting lm.CurrentLayout from the page buttons raises LayoutSwitched, so the device is
 		/// rebuilt for the new layout's views.
 		/// </summary>
-		private void reinitGraphDevice (object sender, LayoutEventArgs e) {
+		private void reinitGraphDevice (object sender, Teigha.DatabaseServices.LayoutEventArgs e) {
 			helperDevice.Dispose();
 			graphics.Dispose();
 			initializeGraphics();
@@ -410,6 +414,29 @@ namespace CADView {
 				}
 				vpPE.ZoomExtents(blk);
 			}
+		}
+
+		//当前布局中实体的范围, 视图的眼坐标; 没有实体时为 false
+		private bool get_layout_extents (Database db, Teigha.GraphicsSystem.View pView, ref BoundBlock3d bbox) {
+			bool found = false;
+			Point3d min = Point3d.Origin, max = Point3d.Origin;
+			using (BlockTableRecord space = (BlockTableRecord)db.CurrentSpaceId.GetObject(OpenMode.ForRead)) {
+				foreach (ObjectId id in space) {
+					using (Entity ent = (Entity)id.GetObject(OpenMode.ForRead)) {
+						BoundBlock3d box = new BoundBlock3d();
+						box.Set(ent.GeometricExtents.MinPoint, ent.GeometricExtents.MaxPoint);
+						box.TransformBy(pView.ViewingMatrix);
+						Point3d a = box.GetMinimumPoint(), b = box.GetMaximumPoint();
+						min = found ? new Point3d(Math.Min(min.X, a.X), Math.Min(min.Y, a.Y), Math.Min(min.Z, a.Z)) : a;
+						max = found ? new Point3d(Math.Max(max.X, b.X), Math.Max(max.Y, b.Y), Math.Max(max.Z, b.Z)) : b;
+						found = true;
+					}
+				}
+			}
+			if (found) {
+				bbox.Set(min, max);
+			}
+			return found;
 		}
 
 		//平移函数
