@@ -188,8 +188,7 @@ namespace CADView.Tests
 			Form1 form = Open(Layouts);
 			Point3d world = new Point3d(100, 80, 0).TransformBy(View(form).WorldToDeviceMatrix.Inverse());
 			double width = Device(form, 277, 0).X - Device(form, 20, 0).X;
-			typeof(Form1).GetMethod("Form1_MouseWheel", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(form, new object[] { form, new MouseEventArgs(MouseButtons.None, 0, 100, 80, 120) });
+			Call(form, "Form1_MouseWheel", new MouseEventArgs(MouseButtons.None, 0, 100, 80, 120));
 			Assert.Equal(width / 0.9, Device(form, 277, 0).X - Device(form, 20, 0).X, 6);
 			Assert.Equal(100, Device(form, world.X, world.Y).X, 0);
 			Assert.Equal(80, Device(form, world.X, world.Y).Y, 0);
@@ -274,7 +273,7 @@ namespace CADView.Tests
 			Call(form, "closeBtn_Click", EventArgs.Empty);
 			Assert.True(form.IsDisposed);
 			foreach (string field in new[] { "database", "helperDevice", "graphics", "dd" })
-				Assert.Null(typeof(Form1).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+				Assert.Null(Get<object>(form, field));
 		}
 	}
 }
