@@ -65,9 +65,13 @@ namespace CADView {
 		//清除资源
 		public void RemoveRes()
 		{
-			if (updateThread != null)
+			// Read once, as the background thread clears the field when it ends. It is waited for,
+			// so the device and the drawing below are not released while its Update still runs.
+			Thread thread = updateThread;
+			if (thread != null)
 			{
-				updateThread.Abort();
+				thread.Abort();
+				thread.Join();
 				updateThread = null;
 			}
 			if (graphics != null )

@@ -229,6 +229,13 @@ namespace CADView.Tests
 		[Fact]
 		public void HandedFileIsOpenedAndCentredOnItsCaller()
 		{
+			// Released while still loading: the background Update has ended when RemoveRes returns.
+			string lines = string.Concat(Enumerable.Repeat("0 LINE 330 1E 10 0 20 0 11 99 21 99 ", 20000));
+			Form1 loading = new Form1();
+			Assert.True(loading.OpenFile(Dxf("many.dxf", Sheet.Replace("0 ENDSEC 0 SECTION 2 OBJECTS", lines + "0 ENDSEC 0 SECTION 2 OBJECTS"))));
+			Thread update = Get<Thread>(loading, "updateThread");
+			loading.RemoveRes();
+			Assert.False(update.IsAlive);
 			Form1 form = Open(Layouts);
 			Form caller = new Form { FormBorderStyle = FormBorderStyle.None, StartPosition = FormStartPosition.Manual,
 				Location = new Point(10, 20), Size = new Size(600, 400) };
