@@ -170,8 +170,9 @@ namespace CADView {
 					// within the 5-pixel border.
 					base.WndProc(ref m);
 					// LParam packs screen coordinates with X in the low 16 bits and Y in the high
-					// 16 bits. For example, 0x00C80064 gives X=100, Y=200.
-					Point vPoint = new Point((int)m.LParam & 0xFFFF, (int)m.LParam >> 16 & 0xFFFF);
+					// 16 bits, each signed (negative on a monitor left of or above the primary one).
+					// For example, 0x00C80064 gives X=100, Y=200, and 0xFFFEFFFF gives X=-1, Y=-2.
+					Point vPoint = new Point((short)((long)m.LParam & 0xFFFF), (short)((long)m.LParam >> 16 & 0xFFFF));
 					vPoint = PointToClient(vPoint);
 					// Corners are tested before plain edges so they take priority within the
 					// 5-pixel band.
