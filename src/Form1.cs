@@ -9,8 +9,6 @@ using Teigha.GraphicsSystem;
 using Teigha.GraphicsInterface;
 using Teigha.Runtime;
 
-using void_ptr = System.IntPtr; // << these are not actually void*!
-using byte_ptr = System.IntPtr; // << there is no way to ever access the memory they point at
 using System.IO;
 using CADView.CAD;
 using CADView.Properties;

@@ -2,9 +2,6 @@ using System;
 using System.Windows.Forms;
 using CADView.Properties;
 
-using void_ptr = System.IntPtr; // << these are not actually void*!
-using byte_ptr = System.IntPtr; // << there is no way to ever access the memory they point at
-
 namespace CADView
 {
 	static class Program

@@ -2,15 +2,12 @@ using System;
 using System.Diagnostics;
 using System.Windows.Forms;
 
-using void_ptr = System.IntPtr; // << these are not actually void*!
-using byte_ptr = System.IntPtr; // << there is no way to ever access the memory they point at
-
 namespace CADView{
 	public class SoftHelper{
 		private const int SW_SHOWNOMAL = 1;		//窗口还原
 
 		private static void HandleRunningInstance (Process instance, string cadfile, System.IntPtr wnd) {
-			void_ptr MainWindowHandle = instance.MainWindowHandle;
+			IntPtr MainWindowHandle = instance.MainWindowHandle;
 			// When the process reports no main window, the window titled "CADView" is used, but
 			// only if it belongs to that same process.
 			if (MainWindowHandle.ToInt32 () == 0) {
