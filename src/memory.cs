@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.IO.MemoryMappedFiles;
 using System.Threading;
 
@@ -40,7 +39,7 @@ namespace CADView
 				using (MemoryMappedViewAccessor accessor = mmf.CreateViewAccessor()) {
 					accessor.Write(0, hwd);
 					accessor.Write(4, file.Length);
-					accessor.WriteArray(8, file.Select(c => (Char)c).ToArray(), 0, file.Length);
+					accessor.WriteArray(8, file.ToCharArray(), 0, file.Length);
 				}
 				SyncNamed.ReleaseMutex();
 			}
