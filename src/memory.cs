@@ -32,12 +32,12 @@ namespace CADView
 			}
 		}
 
-		public void Write(string file, int hwd) {
+		public void Write(string file, int hwnd) {
 			if (mmf != null)
 			{
 				SyncNamed.WaitOne();
 				using (MemoryMappedViewAccessor accessor = mmf.CreateViewAccessor()) {
-					accessor.Write(0, hwd);
+					accessor.Write(0, hwnd);
 					accessor.Write(4, file.Length);
 					accessor.WriteArray(8, file.ToCharArray(), 0, file.Length);
 				}
@@ -55,9 +55,9 @@ namespace CADView
 				{
 					result.hwnd = accessor.ReadInt32(0);
 					int length = accessor.ReadInt32(4);
-					char[] bytes = new char[length];
-					accessor.ReadArray<char>(8, bytes, 0, length);
-					result.file = new string(bytes);
+					char[] chars = new char[length];
+					accessor.ReadArray<char>(8, chars, 0, length);
+					result.file = new string(chars);
 				}
 				SyncNamed.ReleaseMutex();
 			}
