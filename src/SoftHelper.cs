@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace CADView{
 	public class SoftHelper{
-		private const int SW_SHOWNOMAL = 1;		//窗口还原
+		private const int SW_SHOWNORMAL = 1;		//窗口还原
 
 		private static void HandleRunningInstance (Process instance, string cadfile, System.IntPtr wnd) {
 			IntPtr MainWindowHandle = instance.MainWindowHandle;
@@ -24,12 +24,12 @@ namespace CADView{
 				// shared memory in WndProc.
 				mem.Write (cadfile, wnd.ToInt32());
 				winApi.SendMessage (MainWindowHandle, Form1.WM_CHANGE_CAD_END, 0, 0);
-				winApi.ShowWindowAsync (MainWindowHandle, SW_SHOWNOMAL);
+				winApi.ShowWindowAsync (MainWindowHandle, SW_SHOWNORMAL);
 				winApi.SetForegroundWindow (MainWindowHandle);
 			}
 		}
 
-		private static Process RuningInstance () {
+		private static Process RunningInstance () {
 			Process currentProcess = Process.GetCurrentProcess ();
 			// The first other process with this process's name is treated as the running viewer.
 			Process[] processes = Process.GetProcessesByName (currentProcess.ProcessName);
@@ -42,7 +42,7 @@ namespace CADView{
 		}
 
 		public static void SoftSingle<T>(string cadfile, IntPtr wnd) where T : Form1, new() {
-			Process instance = RuningInstance();
+			Process instance = RunningInstance();
 			if(instance == null) {
 				T form = new T();
 				if(form != null) {
