@@ -107,7 +107,7 @@ namespace CADView {
 			// The services and host application must exist before readCad reads the file.
 			dd = new Services();
 			HostApplicationServices.Current = new HostAppServ(dd);
-			Environment.SetEnvironmentVariable("DDPLOTSTYLEPATHS", ((HostAppServ)HostApplicationServices.Current).FindConfigPath(String.Format("PrinterStyleSheetDir")));
+			Environment.SetEnvironmentVariable("DDPLOTSTYLEPATHS", ((HostAppServ)HostApplicationServices.Current).FindConfigPath("PrinterStyleSheetDir"));
 			if (!readCad (cadfile)) {
 				MessageBox.Show ("打开文档失败！");
 				return false;
